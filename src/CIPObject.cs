@@ -148,10 +148,10 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
                 return;
             }
 
-            // Attributes are filled in the dictionary's enumeration order, and each one takes
-            // BufferSize bytes. For example, with sizes 2 and 4 and a 5-byte packet, the first
-            // attribute gets bytes 0-1, and the second would need bytes 2-5, so parsing stops
-            // there.
+            // Attributes are filled in the dictionary's enumeration order; each one gets the rest
+            // of the packet from its offset and takes BufferSize bytes. For example, with sizes 2
+            // and 4 and a 5-byte packet, the first attribute gets bytes 0-1, and the second would
+            // need bytes 2-5, so parsing stops there.
             List<byte> list = data.ToList();
             int index = 0;
             int bufferSize;
@@ -166,12 +166,34 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
                     break;
                 }
 
-                subData = list.GetRange(index, attribute.BufferSize).ToArray();
+                subData = list.GetRange(index, list.Count - index).ToArray();
                 attribute.SetBuffer(subData);
                 // BufferSize is read again after SetBuffer. For variable-length types such as
                 // strings it now reflects the value just parsed.
                 index += attribute.BufferSize;
             }
+        }
+
+        /// <summary>
+        /// Convert the instance to a packet
+        /// </summary>
+        /// <returns>The instance attributes' buffers joined in the order FromPacket reads them</returns>
+        public override byte[] ToPacket()
+        {
+            var packet = new List<byte>();
+            foreach (ICIPAttribute attribute in InstanceAttributesList)
+            {
+                packet.AddRange(attribute.GetBuffer());
+            }
+            return packet.ToArray();
+        }
+
+        /// <summary>
+        /// The buffer downloaded to the device is the object's packet.
+        /// </summary>
+        public override byte[] GetDownloadableBuffer()
+        {
+            return ToPacket();
         }
 
         /// <summary>

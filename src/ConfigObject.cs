@@ -295,8 +295,6 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             var allBuffer = ToPacket().ToArray();
             var blockDataSize = allBuffer.Length/crcCount - sizeof(uint);
             var startPoint = 0;
-            // crcCount is forced to 1 here, so only the first block is checked whatever is passed.
-            crcCount = 1;
             for (int i = 0; i < crcCount; i++)
             {
                 var dataBuff = new byte[blockDataSize];

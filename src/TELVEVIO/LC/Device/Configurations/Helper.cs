@@ -67,9 +67,10 @@ namespace TELVEVIO.LC.Device.Configurations
         public static void SetCatalogNumber(ICIPFile systemInfoFile, string catalogNum)
         {
             var bufBytes = catalogNum.StringToFwBytes();
+            // Every entry is written, zero past the packed bytes, so nothing of a longer earlier
+            // catalog number is left behind; one too long for the entries still fails.
+            Array.Resize(ref bufBytes, Math.Max(bufBytes.Length, LcUtilities.FirmwareCompressByteSize));
             var i = 0;
-            // Writes one value per packed byte, so a shorter catalog number leaves higher-indexed
-            // entries unchanged.
             foreach (var b in bufBytes.ToArray())
             {
                 var fullName = string.Format(SystemInfoFullNames.CatalogNumber, i);
@@ -134,10 +135,10 @@ namespace TELVEVIO.LC.Device.Configurations
             var totalLen = new BitArray(buf).Count;
             var fromPos = 0;
             var bitNeededToTranslate = 6;
-            // Stops once fewer than seven bits remain from fromPos, so trailing pad bits left by
-            // 6-bit packing never yield a spurious character, but a final character ending exactly
-            // on the buffer's last bit is not read either.
-            while (fromPos + bitNeededToTranslate < totalLen)
+            // Stops once fewer than six bits remain from fromPos, so trailing pad bits left by
+            // 6-bit packing never yield a spurious character, while a final character ending
+            // exactly on the buffer's last bit is still read.
+            while (fromPos + bitNeededToTranslate <= totalLen)
             {
                 var readData = buf.GetBitsValueFromBytes(fromPos, bitNeededToTranslate);
                 if (!FwCharsUtil.FwCharsDictionary.ContainsKey(readData))

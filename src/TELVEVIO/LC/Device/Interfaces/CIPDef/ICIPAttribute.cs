@@ -1,0 +1,6 @@
+namespace TELVEVIO.LC.Device.Interfaces.CIPDef
+{
+    public interface ICIPAttribute : ICIPIdentifiable
+    {
+    }
+}

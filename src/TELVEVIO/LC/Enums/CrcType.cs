@@ -1,0 +1,8 @@
+namespace TELVEVIO.LC.Enums
+{
+    public enum CrcType
+    {
+        Crc16,
+        Crc32
+    }
+}

@@ -1,0 +1,8 @@
+namespace TELVEVIO.LC.Enums
+{
+    public enum SystemStatus
+    {
+        Normal,
+        Error
+    }
+}
