@@ -140,9 +140,8 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
         {
             get
             {
-                // Assumes no null entries; a null value here throws, although GetBuffer and
-                // SetBuffer skip nulls.
-                return ItemsList.Sum(pair => pair.Value.BufferSize);
+                // Null entries take no bytes, as GetBuffer and SetBuffer skip them.
+                return ItemsList.Sum(pair => null == pair.Value ? 0 : pair.Value.BufferSize);
             }
         }
 
@@ -159,7 +158,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             }
             foreach (var item in itemsList_)
             {
-                ICIPDataType dataType = item.Value.Clone(result) as ICIPDataType;
+                ICIPDataType dataType = null == item.Value ? null : item.Value.Clone(result) as ICIPDataType;
                 result.AddElement(item.Key, dataType);
             }
 
@@ -269,8 +268,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
                 offset += count;
             }
 
-            // Catches parts whose GetBuffer length or skipped null entries disagree with the
-            // summed BufferSize.
+            // Catches parts whose GetBuffer length disagrees with the summed BufferSize.
             if (BufferSize != offset)
             {
                 var msg = String.Format("Expect size of buffer is {0} but actual size is {1}", BufferSize, offset);

@@ -146,9 +146,9 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             int number;
             try
             {
-                // The list is cleared before parsing. If parsing fails partway, it keeps only the
-                // entries read so far.
-                InternationalStrings.Clear();
+                // Entries are parsed into a new list that replaces the old one only once all are
+                // read, so a failed parse keeps the previous entries.
+                var internationalStrings = new List<InternationalString>();
                 number = buf[0];
                 int index = 1;
                 for (int i = 0; i < number; i++)
@@ -160,12 +160,13 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
                     InternationalString internationalString = new InternationalString("", MinLength, MaxLength);
                     internationalString.SetBuffer(tempBuffer);
                     index += internationalString.BufferSize;
-                    // The bounds are applied again because SetBuffer replaces the inner string and
-                    // drops the bounds given to the constructor.
+                    // SetBuffer keeps the bounds given to the constructor; they are applied again
+                    // all the same.
                     internationalString.MaxLength = MaxLength;
                     internationalString.MinLength = MinLength;
-                    InternationalStrings.Add(internationalString);
+                    internationalStrings.Add(internationalString);
                 }
+                internationalStrings_ = internationalStrings;
             }
             catch (Exception exception)
             {

@@ -70,9 +70,9 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             var items = new List<string>();
             foreach (var item in CipDataTypeMaps)
             {
-                // Prefix match removes the item and all its descendants, but also any sibling
-                // whose name starts with the same text.
-                if (item.Key.StartsWith(dataType.FullName))
+                // Removes the item and all its descendants, whose names go on after a separator;
+                // a sibling whose name only starts with the same text stays.
+                if (item.Key.EqualsOrdinal(dataType.FullName) || item.Key.StartsWith(dataType.FullName + "/"))
                 {
                     items.Add(item.Key);
                 }
@@ -290,8 +290,8 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
         /// <param name="crcType">Crc16 or Crc32</param>
         public bool CheckCrc(string crcFullName, int crcCount, CrcType crcType)
         {
-            // The packet is split into crcCount equal blocks, each ending with a 4-byte CRC; for
-            // example, 40 bytes with 2 blocks gives 16 data bytes per block.
+            // The packet holds crcCount equal data blocks back to back and a 4-byte CRC for each;
+            // for example, 40 bytes with 2 blocks gives 16 data bytes per block.
             var allBuffer = ToPacket().ToArray();
             var blockDataSize = allBuffer.Length/crcCount - sizeof(uint);
             var startPoint = 0;

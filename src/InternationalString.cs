@@ -205,11 +205,16 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
                 int buf_length = buffer.Length - index;
                 byte[] data_array = new byte[buf_length];
                 Buffer.BlockCopy(buffer, index, data_array, 0, buf_length);
-                // The inner string is rebuilt from the type byte just read. For an unrecognised
-                // type it stays null and the rest of the buffer is skipped.
+                // The inner string is rebuilt from the type byte just read and keeps the length
+                // bounds. For an unrecognised type it stays null and the rest of the buffer is
+                // skipped.
+                uint minLength = MinLength;
+                uint maxLength = MaxLength;
                 innerString_ = CreateStringValue(stringStructType_);
                 if (innerString_ != null)
                 {
+                    innerString_.MinLength = minLength;
+                    innerString_.MaxLength = maxLength;
                     innerString_.SetBuffer(data_array);
                 }
             }

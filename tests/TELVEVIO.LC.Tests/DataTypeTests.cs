@@ -193,6 +193,8 @@ namespace TELVEVIO.LC.Tests
         public void DynamicArrayIsSizedFromTheBufferAndRegistersItsElements()
         {
             var items = CreateDynamicArray(owner_);
+            var size = Cip.AddAttribute(owner_, 4, "Items", parent => Cip.Digital<ushort>(parent, "ARRAY_SIZE"));
+            owner_.AddToCIPDataTypeMap(size.DataType);
             items.SetBuffer(new byte[] { 1, 0, 2, 0, 3, 0 });
             Assert.Equal(3u, items.ElementsCount);
             Assert.Equal("3", owner_.GetValue("00640001/Items/ARRAY/2UINT"));
@@ -201,6 +203,7 @@ namespace TELVEVIO.LC.Tests
             Assert.Equal(1u, items.ElementsCount);
             Assert.Equal("9", owner_.GetValue("00640001/Items/ARRAY/0UINT"));
             Assert.Null(owner_.GetCIPDataType("00640001/Items/ARRAY/2UINT"));
+            Assert.Same(size.DataType, owner_.GetCIPDataType("00640001/Items/ARRAY_SIZE"));
 
             Assert.Throws<LcException>(() => items.SetBuffer(new byte[] { 1, 2, 3 }));
         }

@@ -206,6 +206,8 @@ namespace TELVEVIO.LC.Device.Configurations
             {
                 throw new LcException(this.ToString(), string.Format("The key \"{0}\" isn't exist.", partialKey));
             }
+            // The identity handler added in AddConfigObject is detached with the object.
+            WorkingConfig[partialKey].PropertyChanged -= IdentityObject_PropertyChanged;
             WorkingConfig.Remove(partialKey);
         }
 
