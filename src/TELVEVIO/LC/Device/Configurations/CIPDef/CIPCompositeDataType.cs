@@ -209,12 +209,12 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             {
                 return false;
             }
-            CIPCompositeDataType compositDataType = obj as CIPCompositeDataType;
+            CIPCompositeDataType compositeDataType = obj as CIPCompositeDataType;
 
-            if (null != compositDataType)
+            if (null != compositeDataType)
             {
                 var datatypeList = ItemsList.Values.ToList();
-                var objList = compositDataType.itemsList_.Values.ToList();
+                var objList = compositeDataType.itemsList_.Values.ToList();
                 return datatypeList.SequenceEqual(objList, (src, dest) => src.Compare(dest));
             }
             return false;

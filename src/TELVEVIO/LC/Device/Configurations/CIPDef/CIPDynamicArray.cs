@@ -135,8 +135,8 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             // The buffer must hold a whole number of elements; for example, 12 bytes with 4-byte
             // elements gives 3 elements, while 10 bytes is rejected. A template with BufferSize
             // zero makes this division throw.
-            int reminder = buffer.Length%ElementDataTypeTemplate.BufferSize;
-            if (reminder != 0)
+            int remainder = buffer.Length%ElementDataTypeTemplate.BufferSize;
+            if (remainder != 0)
             {
                 var msg = string.Format("The buffer length from Firmware is not correct. Buffer length:{0}, Element size:{1}",
                     buffer.Length, ElementDataTypeTemplate.BufferSize);

@@ -78,9 +78,9 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             }
             // Fields are read in ascending id order, each taking its bytes from the running
             // offset.
-            var sortedFieldsDic = fieldsDic_.Values.OrderBy(cipField => cipField.Id);
+            var sortedFields = fieldsDic_.Values.OrderBy(cipField => cipField.Id);
             var start = 0;
-            foreach (var field in sortedFieldsDic)
+            foreach (var field in sortedFields)
             {
                 // Each field gets the rest of the packet from its offset and must consume only its
                 // own BufferSize bytes; a dynamic array field takes everything left.
@@ -94,8 +94,8 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
         public override byte[] ToPacket()
         {
             var ret = new List<byte>();
-            var sortedFieldsDic = fieldsDic_.Values.OrderBy(cipField => cipField.Id);
-            foreach (var field in sortedFieldsDic)
+            var sortedFields = fieldsDic_.Values.OrderBy(cipField => cipField.Id);
+            foreach (var field in sortedFields)
             {
                 var subBuffer = field.GetBuffer();
                 // Every field must produce exactly BufferSize bytes, or the packet offsets would

@@ -37,7 +37,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             get { return serviceCodes_ ?? (serviceCodes_ = new List<int>()); }
         }
 
-        private List<CIPFeatureEnum> FeatureeCodesList
+        private List<CIPFeatureEnum> FeatureCodesList
         {
             get { return featureCodes_ ?? (featureCodes_ = new List<CIPFeatureEnum>()); }
         }
@@ -102,7 +102,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
 
         public IEnumerable<CIPFeatureEnum> FeatureCodes
         {
-            get { return FeatureeCodesList; }
+            get { return FeatureCodesList; }
         }
 
         public string Key
@@ -130,9 +130,9 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
 
         public void AddFeatureCode(CIPFeatureEnum featureCode)
         {
-            if (!FeatureeCodesList.Contains(featureCode))
+            if (!FeatureCodesList.Contains(featureCode))
             {
-                FeatureeCodesList.Add(featureCode);
+                FeatureCodesList.Add(featureCode);
             }
             else
             {
