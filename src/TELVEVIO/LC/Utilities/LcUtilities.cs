@@ -10,7 +10,7 @@ namespace TELVEVIO.LC.Utilities
         /// </summary>
         public const int FirmwareCompressByteSize = 24;
 
-        private const int FwCharBitCount = 6;
+        public const int FwCharBitCount = 6;
 
         /// <summary>
         /// Bytes needed for the string at 6 bits a character, rounded up.

@@ -60,8 +60,7 @@ namespace TELVEVIO.LC.Device.Configurations
                 i++;
             }
 
-            var catalogNum = buf.FwBytesToString();
-            return catalogNum;
+            return buf.FwBytesToString();
         }
 
         public static void SetCatalogNumber(ICIPFile systemInfoFile, string catalogNum)
@@ -71,7 +70,7 @@ namespace TELVEVIO.LC.Device.Configurations
             // catalog number is left behind; one too long for the entries still fails.
             Array.Resize(ref bufBytes, Math.Max(bufBytes.Length, LcUtilities.FirmwareCompressByteSize));
             var i = 0;
-            foreach (var b in bufBytes.ToArray())
+            foreach (var b in bufBytes)
             {
                 var fullName = string.Format(SystemInfoFullNames.CatalogNumber, i);
                 ((IConfigObject)systemInfoFile).SetValue(fullName, b.ToString());
@@ -95,7 +94,7 @@ namespace TELVEVIO.LC.Device.Configurations
 
             var totalLen = str.GetFwBytesNum();
             var buf = new byte[totalLen];
-            var bitNeededToTranslate = 6;
+            var bitNeededToTranslate = LcUtilities.FwCharBitCount;
             var fromBitPos = 0;
             foreach (var c in str)
             {
@@ -134,7 +133,7 @@ namespace TELVEVIO.LC.Device.Configurations
             // Total bit count is the byte count times eight, e.g. 4 bytes give 32 bits.
             var totalLen = new BitArray(buf).Count;
             var fromPos = 0;
-            var bitNeededToTranslate = 6;
+            var bitNeededToTranslate = LcUtilities.FwCharBitCount;
             // Stops once fewer than six bits remain from fromPos, so trailing pad bits left by
             // 6-bit packing never yield a spurious character, while a final character ending
             // exactly on the buffer's last bit is still read.
@@ -164,8 +163,7 @@ namespace TELVEVIO.LC.Device.Configurations
             int errorInfoNum;
             errorInfo.StringToNumber(out errorInfoNum);
             // Any nonzero error information counts as an error when the status enum is chosen.
-            var systemStatus = EnumUtil<SystemStatus>.GetSystemStatusEnum(hasErrorNum, errorInfoNum != NoError);
-            return systemStatus;
+            return EnumUtil<SystemStatus>.GetSystemStatusEnum(hasErrorNum, errorInfoNum != NoError);
         }
     }
 }

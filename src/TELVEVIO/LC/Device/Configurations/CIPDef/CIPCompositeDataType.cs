@@ -86,9 +86,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
         {
             if (ItemsList.ContainsKey(elementIndex))
             {
-                ICIPDataType result = ItemsList[elementIndex];
-
-                return result;
+                return ItemsList[elementIndex];
             }
 
             return null;
@@ -178,7 +176,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             }
             foreach (var item in ItemsList.Where(item => null != item.Value))
             {
-                ((ICIPBase)item.Value).Serialize(info);
+                item.Value.Serialize(info);
             }
         }
 
@@ -190,7 +188,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             }
             foreach (var item in ItemsList.Where(item => null != item.Value))
             {
-                ((ICIPBase)item.Value).Deserialize(info);
+                item.Value.Deserialize(info);
             }
         }
 

@@ -82,8 +82,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             {
                 // The value is written into exactly BufferSize bytes, so callers can check the
                 // length against BufferSize.
-                var ret = ConvertUtil.ToBytes(RealValue, BufferSize);
-                return ret;
+                return ConvertUtil.ToBytes(RealValue, BufferSize);
             }
             catch (Exception ex) { throw new LcException(ToString(), ex.Message); }
         }

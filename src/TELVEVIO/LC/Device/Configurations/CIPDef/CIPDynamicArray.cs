@@ -32,7 +32,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             {
                 // Each element is cloned with this array as parent, so its full name and root
                 // lookup resolve through the array.
-                var element = ((ICIPCloneable)ElementDataTypeTemplate).Clone(this);
+                var element = ElementDataTypeTemplate.Clone(this);
                 AddElement(i, element as ICIPDataType);
                 AddToConfigObjectDataMap(element as ICIPDataType);
             }
@@ -82,7 +82,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             {
                 throw new LcException(ToString(), "ElementDataTypeTemplate is null");
             }
-            ret.ElementDataTypeTemplate = ((ICIPCloneable)ElementDataTypeTemplate).Clone(ret) as ICIPDataType;
+            ret.ElementDataTypeTemplate = ElementDataTypeTemplate.Clone(ret) as ICIPDataType;
             return ret;
         }
 

@@ -30,8 +30,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
         {
             get 
             {
-                byte[] value = new byte[] { (byte)Length };
-                return value;
+                return new byte[] { (byte)Length };
             }
             set 
             {

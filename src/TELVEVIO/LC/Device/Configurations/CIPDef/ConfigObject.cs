@@ -111,8 +111,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
             {
                 // Key is the class code then instance id, four hex digits each; for example 0x1
                 // and 0x2A give "0001002A".
-                string key = string.Format(CultureInfo.CurrentCulture, "{0:X4}{1:X4}", ClassCode, InstanceId);
-                return key;
+                return string.Format(CultureInfo.CurrentCulture, "{0:X4}{1:X4}", ClassCode, InstanceId);
             }
         }
 
@@ -257,8 +256,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
 
         public override string ToString()
         {
-            string ret = Key;
-            return ret;
+            return Key;
         }
         #endregion
 
@@ -292,7 +290,7 @@ namespace TELVEVIO.LC.Device.Configurations.CIPDef
         {
             // The packet holds crcCount equal data blocks back to back and a 4-byte CRC for each;
             // for example, 40 bytes with 2 blocks gives 16 data bytes per block.
-            var allBuffer = ToPacket().ToArray();
+            var allBuffer = ToPacket();
             var blockDataSize = allBuffer.Length/crcCount - sizeof(uint);
             var startPoint = 0;
             for (int i = 0; i < crcCount; i++)
